@@ -320,13 +320,17 @@ namespace KNmPacotBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replacing com does not close the channel it held before.
+            // The channel held before, often faulted, is aborted so its session does not linger.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<IKNmPacotWCF>(valueA, valueB).Channel;
         }
         /// <summary>
         /// The login input is stored before the call so InicializaServer can replay it on
-        /// reconnect. On a dropped connection or timeout this returns 0 with the error text, not 1,
-        /// so the check in InicializaServer does not treat it as a failure.
+        /// reconnect. On a dropped connection or timeout this returns 1 with the error text, so
+        /// InicializaServer treats it as a failed login.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
@@ -347,13 +351,13 @@ namespace KNmPacotBD
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {

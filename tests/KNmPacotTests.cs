@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
@@ -58,6 +60,18 @@ namespace KNmPacotBD.Tests
             Assert.Equal(1, servidor.ProgramLogin(new object[] { "admin", "mala" }, out datos, out error));
             Assert.Equal("Usuario o clave incorrectos", error);
             Assert.Empty((object[])datos);
+        }
+
+        [Fact]
+        public void Set_AppserverDeNuevoNoDejaAbiertoElCanalAnterior()
+        {
+            servidor.Set_Appserver("localhost", puerto.ToString());
+            object datos;
+            string error;
+            Assert.Equal(0, servidor.ProgramLogin(new object[] { "admin", "admin123" }, out datos, out error));
+            System.Threading.Thread.Sleep(300);
+            Assert.Equal(1, IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections()
+                .Count(conexion => conexion.RemoteEndPoint.Port == puerto && conexion.State == TcpState.Established));
         }
 
         [Fact]
@@ -202,6 +216,14 @@ namespace KNmPacotBD.Tests
             object[] filas = (object[])servidor.AS_GetRecords("clientes", -1, out cantidad, 0, null, ref parametros, ref propietario);
             Assert.Equal(2, cantidad);
             Assert.Equal(2, filas.Length);
+
+            // A server that drops every connection makes the repeated login fail.
+            host.Abort();
+            TcpListener corta = new TcpListener(IPAddress.Loopback, puerto);
+            corta.Start();
+            corta.AcceptTcpClientAsync().ContinueWith(aceptada => aceptada.Result.Close());
+            Assert.Throws<COMException>(() => servidor.AS_GetRecords("clientes", -1, out cantidad, 0, null, ref parametros, ref propietario));
+            corta.Stop();
         }
     }
 }
