@@ -11,7 +11,7 @@ namespace KNmPacotBD
 	[Guid("46F6E5F5-2160-464E-B2ED-B7DE59385D7C")]
 	public interface IKNmPacot
 	{
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string puerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

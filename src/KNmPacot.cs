@@ -21,8 +21,8 @@ namespace KNmPacotBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_puerto;
 
         #endregion
 
@@ -40,7 +40,7 @@ namespace KNmPacotBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
@@ -316,16 +316,16 @@ namespace KNmPacotBD
         /// The service contract requires a session, so every new channel starts a new server
         /// session; a login is needed again after this call.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_puerto = puerto;
             // The channel held before, often faulted, is aborted so its session does not linger.
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<IKNmPacotWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmPacotWCF>(servidor, puerto).Channel;
         }
         /// <summary>
         /// The login input is stored before the call so InicializaServer can replay it on
