@@ -337,9 +337,8 @@ namespace KNmPacotBD
             try
             {
                 g_data_in = p_data_in;
-                object[] _p_data_in = (object[])p_data_in;
                 object[] _p_data_out;
-                int valor = com.ProgramLogin(_p_data_in, out _p_data_out, out p_txtError);
+                int valor = com.ProgramLogin((object[])p_data_in, out _p_data_out, out p_txtError);
                 p_data_out = _p_data_out;
                 return valor;
             }
@@ -454,9 +453,8 @@ namespace KNmPacotBD
         {
             try
             {
-                object[] _pArrPrograma = (object[])pArrPrograma;
                 object[] _pDataOUT;
-                com.BuscarPathProgramaArreglo(_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
                 pDataOUT = _pDataOUT;
             }
             catch (FaultException e)
@@ -480,9 +478,7 @@ namespace KNmPacotBD
         {
             try
             {
-                object[] _pDataIN = (object[])pDataIN;
-                int valor = com.GenerarRMT(_pDataIN);
-                return valor;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -505,8 +501,7 @@ namespace KNmPacotBD
         {
             try
             {
-                object[] _pDataIN = (object[])pDataIN;
-                com.AsignaEmpresa(_pDataIN);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -532,9 +527,8 @@ namespace KNmPacotBD
             {
                 // The cast to object array runs inside the try, so a non-array input becomes a COM
                 // error carrying the exception type name.
-                object[] _pDataIN = (object[])pDataIN;
                 object[] _pDataOUT;
-                int valor = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                int valor = com.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return valor;
             }
@@ -544,12 +538,9 @@ namespace KNmPacotBD
             }
             catch (CommunicationException)
             {
-                // The retry casts the input again because the array declared in the try block is
-                // out of scope in this handler.
                 InicializaServer();
-                object[] _pDataIN = (object[])pDataIN;
                 object[] _pDataOUT;
-                int valor = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                int valor = com.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return valor;
 
@@ -557,9 +548,8 @@ namespace KNmPacotBD
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] _pDataIN = (object[])pDataIN;
                 object[] _pDataOUT;
-                int valor = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                int valor = com.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return valor;
 
