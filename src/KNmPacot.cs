@@ -119,7 +119,7 @@ namespace KNmPacotBD
             if (CommandText == null) { CommandText = ""; }
             if (Params is DBNull) { Params = ""; }
             object[] _Params;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 _Params = (object[])Params;
             }
